@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace KS.SceneFusion.Client.Editor
+{   
+    //////////////////////////////////////////////////////////////////////////////////////////////
+    // internal
+    internal class FusionRoot : ScriptableObject
+    {
+    }
+}

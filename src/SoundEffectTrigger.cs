@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+/// <summary>
+/// Holds only a flag; there is no behavior of its own.
+/// </summary>
+public class SoundEffectTrigger : MonoBehaviour
+{
+    public bool activate;
+}

@@ -21,7 +21,7 @@ public class CountdownText : MonoBehaviour
 
     IEnumerator Countdown()
     {
-        OnCountdownFinished();
+        OnCountdownFinished?.Invoke();
 
         int count = 4;
 

@@ -11,7 +11,7 @@ void OnEnable ()
         // Refreshed on every enable so the score shown is current.
         highscore = GetComponent<Text> ();
 
-        highscore.text = "Score: "+MTSGameManager.Instance.Score;
+        highscore.text = "Score: "+MTSGameManager.Instance.score;
 	}
 
 	// Use this for initialization

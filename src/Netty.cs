@@ -9,7 +9,7 @@ using System.Threading;
 using System.Linq;
 using System.IO.Compression;
 
-public class Client : MonoBehaviour
+public class Netty : MonoBehaviour
 {
 
     public static byte[] DELIMITER = { 0,250,128};
@@ -18,7 +18,7 @@ public class Client : MonoBehaviour
     public string serverAddress = "game-server.example";
     public const int serverPort = 9701;
     public bool isConnected = false;
-    private static Client singleton;
+    private static Netty singleton;
 
     public static bool serverRunning = true;
     public static bool stopCallback = false;
@@ -232,6 +232,41 @@ public class Client : MonoBehaviour
         }
     }
 
+    #region send events to network
+
+    public static void EditSkin(PlayerWrapper playerWrapper)
+    {
+        byte[] packet = new byte[7];
+        packet[0] = (byte)ClientToServerPacket.EditSkin;
+        Buffer.BlockCopy(BitConverter.GetBytes((ushort)playerWrapper.skinIcon), 0, packet, 1, 2);
+        packet[3] = (byte)playerWrapper.skinCenter;
+        packet[4] = (byte)playerWrapper.skinContour;
+        packet[5] = (byte)playerWrapper.skinBackground;
+        packet[6] = (byte)playerWrapper.skinWings;
+        Send(packet);
+    }
+
+    public static void PlayerConnect()
+    {
+        Send(new byte[] { (byte)ClientToServerPacket.PlayerConnect });
+    }
+
+    public static void PlayerCreation(byte localId, byte[] playerJavaID)
+    {
+        byte[] packet = new byte[6];
+        packet[0] = (byte)ClientToServerPacket.PlayerCreation;
+        packet[1] = localId;
+        Buffer.BlockCopy(playerJavaID, 0, packet, 2, 4);
+        Send(packet);
+    }
+
+    public static void PingSend()
+    {
+        Send(new byte[] { (byte)ClientToServerPacket.PingSend });
+    }
+
+    #endregion
+
     #region call events from network
 
     //Data events callbacks
@@ -418,4 +453,24 @@ public class Client : MonoBehaviour
     }
 
     #endregion
+}
+
+public enum ServerToClientPacket : byte
+{
+    Connect = 1,
+    PlayerCreation,
+    PlayerMove,
+    PlayerDestroy,
+    PingReceive,
+    PlayerChangeAnimation,
+    Hello,
+    PlayerChangeName
+}
+
+public enum ClientToServerPacket : byte
+{
+    EditSkin = 1,
+    PlayerConnect,
+    PlayerCreation,
+    PingSend
 }

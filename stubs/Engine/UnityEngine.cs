@@ -143,6 +143,13 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         public static int frame;
 
+        // Exceptions on other threads, such as the socket's callbacks, are written out, as in the engine.
+        static PlayerLoop() => System.Runtime.ExceptionServices.ExceptionHandling.SetUnhandledExceptionHandler(e =>
+        {
+            Console.WriteLine(e);
+            return true;
+        });
+
         class Routine
         {
             public MonoBehaviour owner;
@@ -164,7 +171,7 @@ namespace UnityEngine
                 foreach (MonoBehaviour b in live.Where(b => b.gameObject.activeInHierarchy))
                     Send(b, message);
             foreach (Routine r in routines.ToList())
-                if (!r.owner.gameObject.activeInHierarchy || r.frame < frame && Time.time >= r.wake && !Step(r))
+                if (r.frame < frame && Time.time >= r.wake && !Step(r))
                     routines.Remove(r);
             foreach (var d in destroys.Where(d => d.at <= Time.time).ToList())
             {
@@ -223,7 +230,11 @@ namespace UnityEngine
         {
             foreach (Component c in o.components.ToList())
                 if (on) Enable(c);
-                else if (c is MonoBehaviour b) Send(b, "OnDisable");
+                else if (c is MonoBehaviour b)
+                {
+                    routines.RemoveAll(r => r.owner == b);
+                    Send(b, "OnDisable");
+                }
             foreach (Transform t in o.transform)
                 if (t.gameObject.activeSelf) Activate(t.gameObject, on);
         }

@@ -56,7 +56,7 @@ public class SkinUnlockMenu : MonoBehaviour
 
     public void addPremiumMoney(int amount)
     {
-        premiumMoney += amount;
+        premiumMoney = PlayerPrefs.GetInt("premiumMoney") + amount;
         PlayerPrefs.SetInt("premiumMoney", premiumMoney);
         updateMenu();
         MTSGameManager.Instance.scoreText.text = MTSGameManager.Instance.skinUnlockMenuScript.getTotalMoney().ToString();

@@ -1,5 +1,5 @@
 // The start: the host's part of the game. Builds the scene and plays it at 50 frames a second in real
-// time; typed lines are run between frames, on the main thread, as the scene's buttons would.
+// time; typed lines are run between frames, one a frame, on the main thread, as the scene's buttons would.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -24,7 +24,7 @@ bool playing = true;
 while (playing)
 {
     PlayerLoop.Frame();
-    while (playing && clock.Elapsed.TotalSeconds >= waitUntil && lines.TryTake(out string line))
+    if (clock.Elapsed.TotalSeconds >= waitUntil && lines.TryTake(out string line))
         playing = Run(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
     if (lines.IsCompleted && clock.Elapsed.TotalSeconds >= waitUntil) playing = false;
     int ahead = (int)(PlayerLoop.frame * 20 - clock.ElapsedMilliseconds);

@@ -12,8 +12,8 @@ public class EventManager:MonoBehaviour
 
   public static List<LivePlayer> livePlayers=new List<LivePlayer>();
   /// <summary>
-  /// Ids come from this counter and are never reused when players are removed. Only the low byte is
-  /// sent back to the server.
+  /// Ids are the low byte of this counter, the one byte that messages carry, so they come round again
+  /// after 256 creations.
   /// </summary>
   public static int livePlayersAmount=0;
 
@@ -80,7 +80,7 @@ public class EventManager:MonoBehaviour
       {
         lp.playerObject.transform.position=Vector3.SmoothDamp(lp.playerObject.transform.position, lp.endPoint, ref lp.vectorRef, 0.25f);
 
-        lp.playerObject.transform.rotation = Quaternion.Lerp(lp.startRotation, lp.endRotation, speed * Time.deltaTime);
+        lp.playerObject.transform.rotation = Quaternion.Lerp(lp.playerObject.transform.rotation, lp.endRotation, speed * Time.deltaTime);
 
         // Angles below 325 give a negative value and 325 to 360 a positive one. For example, z=35
         // gives -1 and Blend 0, while z=340 gives about 0.57 and Blend about 0.79.
@@ -120,9 +120,10 @@ public class EventManager:MonoBehaviour
     GameObject playerObject=Instantiate(instance.livePlayerPrefab, new Vector3(pc.newX/1000-1024, pc.newY/1000-1024, 0),Quaternion.Euler(0, 0, rot));
     LivePlayer lp=new LivePlayer();
     lp.playerObject=playerObject;
-    lp.playerId=livePlayersAmount;
+    lp.playerId=(byte)livePlayersAmount;
     lp.startTime=Time.time;
     lp.startPoint=lp.playerObject.transform.position;
+    lp.endRotation=playerObject.transform.rotation;
     lp.endPoint=new Vector3(pc.newX/1000-1024, pc.newY/1000-1024, 0);
     lp.skinIcon=pc.skinIcon;
     lp.skinCenter=pc.skinCenter;

@@ -18,7 +18,7 @@ public class LivePlayer
   public float wingsAnimation;
   public float lastPlayerUpdate;
   /// <summary>
-  /// Placeholders until the first move message sets both rotations.
+  /// Placeholders: creation sets the end rotation, and each move message sets both.
   /// </summary>
   public Quaternion startRotation=new Quaternion(0,0,0,0);
   public Quaternion endRotation=new Quaternion(0,0,0.01f,0);

@@ -74,7 +74,7 @@ public class Netty : MonoBehaviour
             IPAddress serverAdress;
             if (!IPAddress.TryParse(singleton.serverAddress, out serverAdress))
             {
-                serverAdress = Dns.GetHostEntry(singleton.serverAddress).AddressList[0];
+                serverAdress = Dns.GetHostEntry(singleton.serverAddress).AddressList.First(a => a.AddressFamily == AddressFamily.InterNetwork);
             }
 
             IPEndPoint serverEndpoint = new IPEndPoint(serverAdress, serverPort);
@@ -86,7 +86,7 @@ public class Netty : MonoBehaviour
             serverRunning = true;
 
             //Changed method to avoid thread crash at exit
-            singleton.sServer.BeginReceive(singleton._buffer, 0, singleton._buffer.Length, SocketFlags.None, new AsyncCallback(singleton.ReceiveCallBack),null);
+            singleton.sServer.BeginReceive(singleton._buffer, 0, singleton._buffer.Length, SocketFlags.None, new AsyncCallback(singleton.ReceiveCallBack),singleton.sServer);
         }
         catch(Exception e)
         {
@@ -112,6 +112,7 @@ public class Netty : MonoBehaviour
         {
             singleton.sServer.Close();
             singleton.sServer = null;
+            buffer.Clear();
             stopCallback = true;
             serverRunning = false;
             Debug.Log("Client disconnect -------");
@@ -120,7 +121,7 @@ public class Netty : MonoBehaviour
 
     void ReceiveCallBack(IAsyncResult AR)
     {
-        if (sServer == null)
+        if (sServer == null || AR.AsyncState != sServer)
             return;
 
         if (stopCallback == true)   // We need to disable the listener if the game ested
@@ -211,7 +212,7 @@ public class Netty : MonoBehaviour
         {
         }
 
-        sServer.BeginReceive(_buffer, 0, _buffer.Length, SocketFlags.None, new AsyncCallback(ReceiveCallBack), null);
+        sServer.BeginReceive(_buffer, 0, _buffer.Length, SocketFlags.None, new AsyncCallback(ReceiveCallBack), sServer);
     }
 
     public static void Send(byte[] packet)

@@ -54,15 +54,17 @@ public class NetworkTests : Play
     public void Moves_glide_and_turn_the_player_and_a_player_unmoved_for_10_s_goes()
     {
         Start();
+        Receive(Creation(0, 0, 64));
         Receive(Creation(0, 0, 0));
-        Receive(Creation(0, 0, 0));
-        Receive(Move(0, 10, 0, 0));
-        Receive(Move(7, 10, 0, 0));
         Frames(50);
         Transform moved = EventManager.livePlayers[0].playerObject.transform;
+        Assert.Equal(90, moved.eulerAngles.z, 3);
+        Receive(Move(0, 10, 0, 128));
+        Receive(Move(7, 10, 0, 0));
+        Frames(50);
         Assert.InRange(moved.position.x, 9.9f, 10);
         float z = moved.eulerAngles.z;
-        Assert.InRange(z, 1, 179);
+        Assert.Equal(180, z, 3);
         Assert.Equal(0.5f - z / 35 / 2, moved.GetComponent<Animator>().parameters["Blend"], 3);
 
         for (int second = 0; second < 10; second++)
@@ -109,6 +111,13 @@ public class NetworkTests : Play
         Receive(Packet(ServerToClientPacket.PlayerDestroy, 0));
         Assert.Empty(EventManager.livePlayers);
         Assert.DoesNotContain(player, PlayerLoop.objects);
+
+        for (int created = 1; created <= 256; created++)
+        {
+            Receive(Creation(0, 0, 0));
+            Receive(Packet(ServerToClientPacket.PlayerDestroy, (byte)created));
+        }
+        Assert.Empty(EventManager.livePlayers);
     }
 
     [Fact]
@@ -125,13 +134,18 @@ public class NetworkTests : Play
     [Fact]
     public void Without_pings_the_client_drops_players_and_reconnects_3_times_then_shows_the_panel()
     {
-        Start();
-        Listen();
+        StartConnected();
+        peer.Send(Creation(0, 0, 0).Take(5).ToArray());
+        Thread.Sleep(100);
         Receive(Creation(0, 0, 0));
         Frames(200);
         Assert.Empty(EventManager.livePlayers);
         Assert.Equal(1, scene.events.networkTimeout);
-        server.AcceptSocket().Close();
+        peer = server.AcceptSocket();
+        Send(Creation(0, 0, 0));
+        Until(() => EventManager.livePlayers.Count == 1);
+        Assert.Single(EventManager.livePlayers);
+        peer.Close();
         server.Stop();
         Frames(410);
         Assert.Equal(3, scene.events.networkTimeout);

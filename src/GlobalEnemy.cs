@@ -96,7 +96,7 @@ public class GlobalEnemy : MonoBehaviour
         }
         else
         {
-            transform.position = new Vector2(-100, -100);
+            transform.position = spawnPos;
         }
         // This keeps decreasing during the chase and return and can go negative.
         startDelay -= 1;

@@ -172,7 +172,7 @@ public class Netty : MonoBehaviour
                         byteDelimiter_1 = byteDelimiter_0;
                         byteDelimiter_0 = (byte)buffer[i];
 
-                        if (byteDelimiter_0 == 0x80 && byteDelimiter_1 == 0xfa && byteDelimiter_2 == 0x00)
+                        if (byteDelimiter_0 == DELIMITER[2] && byteDelimiter_1 == DELIMITER[1] && byteDelimiter_2 == DELIMITER[0])
                         {
                             delimiterFound = true;
                             found = i;

@@ -78,13 +78,12 @@ public class SkinUnlockMenu : MonoBehaviour
     }
 
     /// <summary>
-    /// Refreshes money first so the count uses current values. The divisor 30 matches unlockCost.
-    /// Example: 95 points unlocks 3.
+    /// Refreshes money first so the count uses current values. Example: 95 points unlocks 3.
     /// </summary>
     public void updateMenuButton()
     {
         updateMenu();
-        amountUnlockable = Mathf.FloorToInt(getTotalMoney() / 30);
+        amountUnlockable = Mathf.FloorToInt(getTotalMoney() / unlockCost);
         if (amountUnlockable >= 1 && leftToUnlock >= 1)
         {
             if (amountUnlockable > leftToUnlock)

@@ -193,12 +193,11 @@ public class EventManager:MonoBehaviour
     livePlayers.Remove(lp);
   }
   public static void onPingReceive(object paramObject){
-    MTSGameManager _MTSGameManager=MTSGameManager.Instance;
     MainClassParameter.PingReceive pa=(MainClassParameter.PingReceive)paramObject;
     // Any ping clears the timeout and the retry count.
     instance.lastPing=Time.time;
     instance.networkTimeout=0;
-    _MTSGameManager.playerCountText.text=pa.playerAmount.ToString();
+    MTSGameManager.Instance.playerCountText.text=pa.playerAmount.ToString();
     Netty.PingSend();
   }
   public static void onPlayerChangeName(object paramObject){

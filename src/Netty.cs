@@ -146,14 +146,11 @@ public class Netty : MonoBehaviour
         if (nByteReceived <= 0)
             return;
 
-        byte[] caughtBytes = new byte[nByteReceived];
-        Buffer.BlockCopy(_buffer, 0, caughtBytes, 0, nByteReceived);
-
         try
         {
             for (int i = 0; i < nByteReceived; i++)
             {
-                buffer.Add(caughtBytes[i]);
+                buffer.Add(_buffer[i]);
             }
 
             bool loops = true;

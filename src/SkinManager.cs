@@ -131,7 +131,6 @@ public class SkinManager : MonoBehaviour
     {
         int skins = SkinDatabase.Instance.skinData.Length;
 
-        SkinDatabase.SkinData[] skinData = SkinDatabase.Instance.skinData;
         int[] unlockedSkins = PlayerPrefsX.GetIntArray("unlockedSkins");
 
         List<int> lockedSkins = new List<int>();

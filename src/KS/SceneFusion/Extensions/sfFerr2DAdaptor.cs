@@ -20,13 +20,13 @@ namespace KS.SceneFusion.Extensions
             {
                 return;
             }
-            var PT = GetComponent<Ferr2DT_PathTerrain>() as Ferr2DT_PathTerrain;
+            var PT = GetComponent<Ferr2DT_PathTerrain>();
             if (PT == null)
             {
                 HasControlledMesh = false;
                 return;
             }
-            var MF = GetComponent<MeshFilter>() as MeshFilter;
+            var MF = GetComponent<MeshFilter>();
             if (MF == null)
             {
                 HasControlledMesh = false;

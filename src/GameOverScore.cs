@@ -3,15 +3,15 @@ using UnityEngine.UI;
 
 public class GameOverScore : MonoBehaviour
 {
-	private Text highscore;
+	private Text score;
 
 // Use this for initialization
 void OnEnable ()
 	{
         // Refreshed on every enable so the score shown is current.
-        highscore = GetComponent<Text> ();
+        score = GetComponent<Text> ();
 
-        highscore.text = "Score: "+MTSGameManager.Instance.score;
+        score.text = "Score: "+MTSGameManager.Instance.score;
 	}
 
 	// Use this for initialization

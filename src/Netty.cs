@@ -378,9 +378,9 @@ public class Netty : MonoBehaviour
         parameter.newY = System.BitConverter.ToInt32(readBytes, 11);
         parameter.rotation = readBytes[15];
         parameter.animationState = readBytes[16];
-        byte[] byName = new byte[4];
-        Buffer.BlockCopy(readBytes, 17, byName, 0, 4);
-        parameter.playerJavaID = byName;
+        byte[] byJavaID = new byte[4];
+        Buffer.BlockCopy(readBytes, 17, byJavaID, 0, 4);
+        parameter.playerJavaID = byJavaID;
 
         
 

@@ -58,10 +58,10 @@ public class SkinDatabase : MonoBehaviour
         public AudioClip jumpSound;
 
         /// <summary>
-        /// The background int is an index into the skin color array; backgorund is the background
-        /// sprite.
+        /// The background int is an index into the skin color array; backgroundSprite is the
+        /// background sprite.
         /// </summary>
-        public SkinData(string name, int icon, int center, int contour, int background, int wings, Ferr2DT_Material ferr2DMaterial, Sprite grassSprite1, Sprite grassSprite2, Sprite grassSprite3, Sprite backgorund, AudioClip jumpSound)
+        public SkinData(string name, int icon, int center, int contour, int background, int wings, Ferr2DT_Material ferr2DMaterial, Sprite grassSprite1, Sprite grassSprite2, Sprite grassSprite3, Sprite backgroundSprite, AudioClip jumpSound)
         {
             this.name = name;
             this.skinIcon = icon;
@@ -73,7 +73,7 @@ public class SkinDatabase : MonoBehaviour
             this.grassSprite1 = grassSprite1;
             this.grassSprite2 = grassSprite2;
             this.grassSprite3 = grassSprite3;
-            this.background = backgorund;
+            this.background = backgroundSprite;
             this.jumpSound = jumpSound;
         }
     }
